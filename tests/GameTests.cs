@@ -26,11 +26,11 @@ public class GameTests {
 
     private int Heard => m_output.GetStringBuilder().Length;
 
-    /// <summary>Loads the round for the team and plays past the fly-over and count-in.</summary>
-    private static GameManager StartRound(int team) {
+    /// <summary>Loads the round for the team and plays, by default past the fly-over and count-in.</summary>
+    private static GameManager StartRound(int team, string first = "9.1") {
         PlayerPrefs.SetInt("Team", team);
         Engine.Load("Gameplay");
-        Play("9.1");
+        Play(first);
         return GameManager.singleton;
     }
 
@@ -91,10 +91,7 @@ public class GameTests {
 
     [Fact]
     public void A_round_flies_over_counts_in_plays_two_minutes_and_shows_the_score() {
-        PlayerPrefs.SetInt("Team", 0);
-        Engine.Load("Gameplay");
-        Play("2.5 Vertical=1");
-        GameManager manager = GameManager.singleton;
+        GameManager manager = StartRound(0, "2.5 Vertical=1");
         Near(new Vector3(0f, 10f, 30f), Camera.main.transform.position, 0.5f);
         Assert.True(Vector3.Dot(Camera.main.transform.forward, Vector3.Normalize(Vector3.zero - Camera.main.transform.position)) > 0.999f);
         Assert.All(manager.m_satanTeam.m_teamMembers, d => Near(Vector3.zero, d.GetComponent<Rigidbody>().velocity));
@@ -134,10 +131,8 @@ public class GameTests {
 
     [Fact]
     public void Teams_get_their_models_and_the_chosen_team_switches_demons_both_ways() {
-        PlayerPrefs.SetInt("Team", 1);
-        Engine.Load("Gameplay");
-        Play("0.02");
-        TeamManager satan = GameManager.singleton.m_satanTeam, cthulhu = GameManager.singleton.m_cthulhuTeam;
+        GameManager manager = StartRound(1, "0.02");
+        TeamManager satan = manager.m_satanTeam, cthulhu = manager.m_cthulhuTeam;
         foreach (TeamManager team in new[] { satan, cthulhu }) {
             Assert.All(team.m_teamMembers, d => {
                 Assert.Equal(team.m_teamID, d.m_teamID);
@@ -169,9 +164,7 @@ public class GameTests {
 
     [Fact]
     public void Lords_get_an_animation_offset_at_start() {
-        Engine.Load("Gameplay");
-        Play("0.02");
-        Assert.All(GameManager.singleton.m_lords, l => Assert.InRange(l.GetComponent<Animator>().GetFloat("animOffset"), 1e-6f, 2f));
+        Assert.All(StartRound(0, "0.02").m_lords, l => Assert.InRange(l.GetComponent<Animator>().GetFloat("animOffset"), 1e-6f, 2f));
     }
 
     [Fact]

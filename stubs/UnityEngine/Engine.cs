@@ -18,7 +18,7 @@ namespace UnityEngine {
         private static readonly List<(Behaviour owner, IEnumerator routine, float resume)> s_coroutines =
             new List<(Behaviour, IEnumerator, float)>();
 
-        /// <summary>Drops every object of the scene and builds the named one.</summary>
+        /// <summary>Drops every object of the scene, builds the named one and starts its scripts.</summary>
         public static void Load(string name) {
             foreach (GameObject o in Objects)
                 o.m_live = false;
@@ -28,6 +28,8 @@ namespace UnityEngine {
             Physics.s_touching.Clear();
             Scene = name;
             Scenes[name]();
+            Gizmos.Drawn.Clear();
+            StartNew();
         }
 
         /// <summary>Takes the object and its children out of the scene, to be instantiated later.</summary>
@@ -41,10 +43,7 @@ namespace UnityEngine {
         /// <summary>One frame of Time.deltaTime.</summary>
         public static void Step() {
             Time.time += Time.deltaTime;
-            foreach (MonoBehaviour b in Live<MonoBehaviour>().Where(b => !b.m_started)) {
-                b.m_started = true;
-                Send(b, "Start");
-            }
+            StartNew();
             SendAll("FixedUpdate");
             Physics.Step();
             SendAll("Update");
@@ -89,6 +88,14 @@ namespace UnityEngine {
             if (routine.MoveNext()) {
                 float wait = routine.Current is WaitForSeconds w ? w.m_seconds : Time.deltaTime;
                 s_coroutines.Add((owner, routine, Time.time + wait));
+            }
+        }
+
+        /// <summary>Start of each script that became live, before its first Update.</summary>
+        private static void StartNew() {
+            foreach (MonoBehaviour b in Live<MonoBehaviour>().Where(b => !b.m_started)) {
+                b.m_started = true;
+                Send(b, "Start");
             }
         }
 

@@ -26,7 +26,6 @@ namespace UnityEngine {
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
         internal N.Vector3 N => new N.Vector3(x, y, z);
@@ -88,15 +87,13 @@ namespace UnityEngine {
     }
 
     public static class Random {
-        private static System.Random s_random = new System.Random();
-
-        public static void InitState(int seed) { s_random = new System.Random(seed); }
+        private static readonly System.Random s_random = new System.Random();
 
         /// <summary>From 0 to 1.</summary>
         public static float value => (float)s_random.NextDouble();
 
         /// <summary>From min up to, not including, max.</summary>
-        public static int Range(int min, int max) => max > min ? s_random.Next(min, max) : min;
+        public static int Range(int min, int max) => s_random.Next(min, max);
 
         public static Vector3 insideUnitSphere {
             get {

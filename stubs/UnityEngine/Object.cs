@@ -48,8 +48,6 @@ namespace UnityEngine {
 
         public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
 
-        public T AddComponent<T>() where T : Component, new() => (T)Attach(new T());
-
         /// <summary>The first active object in the scene with the tag, children included, or null.</summary>
         public static GameObject FindGameObjectWithTag(string tag) =>
             Engine.Objects.FirstOrDefault(o => o.tag == tag && o.activeInHierarchy);
