@@ -40,6 +40,13 @@ public class GameTests {
             d.gameObject.SetActive(keep.Contains(d));
     }
 
+    /// <summary>Takes the goat and all demons but the player's out of play.</summary>
+    private static Demon PlayerAlone(GameManager manager) {
+        Only(manager, Demon.ActiveDemon);
+        manager.m_goat.SetActive(false);
+        return Demon.ActiveDemon;
+    }
+
     private static void Near(Vector3 expected, Vector3 actual, float within = 0.05f) =>
         Assert.True(Vector3.Distance(expected, actual) < within, $"expected {expected}, got {actual}");
 
@@ -170,9 +177,7 @@ public class GameTests {
     [Fact]
     public void The_players_demon_turns_drives_and_boosts_at_most_once_per_two_seconds() {
         GameManager manager = StartRound(0);
-        Demon player = Demon.ActiveDemon;
-        Only(manager, player);
-        manager.m_goat.SetActive(false);
+        Demon player = PlayerAlone(manager);
         Rigidbody body = player.GetComponent<Rigidbody>();
         Vector3 facing = player.transform.forward;
 
@@ -217,9 +222,7 @@ public class GameTests {
     [Fact]
     public void The_camera_springs_behind_and_above_the_active_demon_looking_at_it() {
         GameManager manager = StartRound(0);
-        Demon player = Demon.ActiveDemon;
-        Only(manager, player);
-        manager.m_goat.SetActive(false);
+        Demon player = PlayerAlone(manager);
         player.GetComponent<Rigidbody>().velocity = Vector3.zero;
         player.transform.position += new Vector3(10f, 0f, 0f);
         Vector3 target = player.transform.position - player.transform.forward * 5f + Vector3.up * 4f;
