@@ -20,8 +20,6 @@ namespace UnityEngine {
 
         /// <summary>Drops every object of the scene, builds the named one and starts its scripts.</summary>
         public static void Load(string name) {
-            foreach (GameObject o in Objects)
-                o.m_live = false;
             Objects.Clear();
             s_destroyed.Clear();
             s_coroutines.Clear();
@@ -34,7 +32,6 @@ namespace UnityEngine {
 
         /// <summary>Takes the object and its children out of the scene, to be instantiated later.</summary>
         public static void MakePrefab(GameObject prefab) {
-            prefab.m_live = false;
             Objects.Remove(prefab);
             foreach (Transform child in prefab.transform.children)
                 MakePrefab(child.gameObject);
@@ -48,7 +45,7 @@ namespace UnityEngine {
             Physics.Step();
             SendAll("Update");
             foreach (var c in s_coroutines.ToList()) {
-                if (!c.owner.gameObject.m_live || !c.owner.gameObject.activeInHierarchy) {
+                if (!Objects.Contains(c.owner.gameObject) || !c.owner.gameObject.activeInHierarchy) {
                     s_coroutines.Remove(c);
                 } else if (Time.time + Time.deltaTime / 2f >= c.resume) {
                     s_coroutines.Remove(c);
@@ -66,11 +63,6 @@ namespace UnityEngine {
                 s_levelToLoad = null;
                 Load(name);
             }
-        }
-
-        internal static void Add(GameObject o) {
-            o.m_live = true;
-            Objects.Add(o);
         }
 
         /// <summary>Components of active objects in the scene; behaviours only when enabled.</summary>
@@ -104,14 +96,13 @@ namespace UnityEngine {
                 Send(b, message);
         }
 
-        private static void Send(MonoBehaviour b, string message, params object[] arguments) {
+        /// <summary>Calls the script's method of that name, if it has one, and returns what it returns.</summary>
+        internal static object Send(MonoBehaviour b, string message, params object[] arguments) =>
             b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 ?.Invoke(b, arguments);
-        }
 
         private static void Drop(GameObject o) {
             o.transform.SetParent(null);
-            o.m_live = false;
             Objects.Remove(o);
             foreach (Transform child in o.transform.children.ToList())
                 Drop(child.gameObject);

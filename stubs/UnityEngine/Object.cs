@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
     public class Object {
@@ -31,7 +30,6 @@ namespace UnityEngine {
         public Transform transform;
         public bool activeSelf { get; private set; } = true;
         internal List<Component> m_components = new List<Component>();
-        internal bool m_live;
 
         /// <summary>With typeof(RectTransform) among the components, the object is a UI object.</summary>
         public GameObject(string name, params Type[] components) {
@@ -39,7 +37,7 @@ namespace UnityEngine {
             transform = (Transform)Attach(components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
             foreach (Type type in components.Where(t => t != typeof(RectTransform)))
                 Attach((Component)Activator.CreateInstance(type));
-            Engine.Add(this);
+            Engine.Objects.Add(this);
         }
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -65,7 +63,7 @@ namespace UnityEngine {
             copy.transform.children = new List<Transform>();
             copy.transform.parent = null;
             copy.transform.SetParent(parent);
-            Engine.Add(copy);
+            Engine.Objects.Add(copy);
             foreach (Transform child in transform.children)
                 child.gameObject.Copy(copy.transform);
             return copy;
@@ -101,8 +99,7 @@ namespace UnityEngine {
 
         /// <summary>Runs the named method of this script to its first yield, then on from frame to frame.</summary>
         public void StartCoroutine(string methodName) {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Engine.StartCoroutine(this, (System.Collections.IEnumerator)method.Invoke(this, null));
+            Engine.StartCoroutine(this, (System.Collections.IEnumerator)Engine.Send(this, methodName));
         }
 
         internal override Component Copy(GameObject owner) {
