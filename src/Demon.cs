@@ -105,7 +105,6 @@ public class Demon : MonoBehaviour {
         Vector3 seekDirection = goat.position - transform.position;
         // Flattened so the demon only yaws and pushes along the ground.
         seekDirection.y = 0;
-        float seekMagnitude = seekDirection.magnitude;
         seekDirection.Normalize();
 
         // At the default 0.02 s fixed step, t is 1.8, which Slerp clamps to 1, so the demon snaps
@@ -179,7 +178,6 @@ public class Demon : MonoBehaviour {
                         // Rotate towards and go forward
                         Vector3 seekDirection = newPoint - transform.position;
                         seekDirection.y = 0;
-                        float seekMagnitude = seekDirection.magnitude;
                         seekDirection.Normalize();
 
                         transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(seekDirection), 90f * Time.deltaTime);
