@@ -105,7 +105,7 @@ public class GameManager : MonoBehaviour {
         // Destroy is deferred to the end of the frame, so the old goat is still found by tag until
         // then. Respawns at the same point as the first goat.
         Destroy(m_goat);
-        m_goat = Instantiate(m_goatPrefab, new Vector3(0f, 5.5f, 0f), Quaternion.identity) as GameObject;
+        m_goat = Instantiate(m_goatPrefab, new Vector3(0f, 5.5f, 0f), Quaternion.identity);
 
         // Team 0 uses index 0 of textures, lords and particles; any other ID uses index 1.
         if (teamID == 0) {
@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviour {
                     m_state = STATE.GAME_PLAY;
                     m_stateTimer = 0f;
 
-                    m_goat = Instantiate(m_goatPrefab, new Vector3(0f, 5.5f, 0f), Quaternion.identity) as GameObject;
+                    m_goat = Instantiate(m_goatPrefab, new Vector3(0f, 5.5f, 0f), Quaternion.identity);
                 }
                 break;
             case STATE.GAME_PLAY: {
