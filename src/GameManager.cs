@@ -175,12 +175,12 @@ public class GameManager : MonoBehaviour {
     {
         // Example: 125.7 s gives 2 minutes and 5 seconds, shown as "02:05". The fixed "0" prefix
         // assumes under 10 minutes.
-        int intvalue = Mathf.FloorToInt(m_timeRemainingSeconds % 60f);
+        int seconds = Mathf.FloorToInt(m_timeRemainingSeconds % 60f);
         m_timeText.text = "0" + Mathf.FloorToInt(m_timeRemainingSeconds / 60f) + ":";
-        if (intvalue < 10) {
+        if (seconds < 10) {
             m_timeText.text += "0";
         }
-        m_timeText.text += intvalue;
+        m_timeText.text += seconds;
 
         // Every state times itself from this, so each transition resets it to 0.
         m_stateTimer += Time.deltaTime;
